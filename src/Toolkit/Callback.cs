@@ -1,0 +1,4 @@
+namespace Toolkit
+{
+    public delegate void Callback(params object[] paras);
+}
