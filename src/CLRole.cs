@@ -576,11 +576,10 @@ public class CLRole : SUnit4Lua
         {
             Hashtable map = new Hashtable();
             int subIndex= 0;
-            // The parameters come in pairs of value then key. The key that follows a value is only
-            // read on the next loop, so the first value is stored under key 0 and each later value
-            // under the key that came before it.
+            // The parameters come in pairs of key then value: each key, at an even index, is read
+            // first, and the value after it is stored under it.
             for(int i=0;i<paras.Length ;i ++){
-               if ( i %2 != 0)
+               if ( i %2 == 0)
                {
                    subIndex = NumEx.stringToInt(paras[i].ToString());
                }
@@ -1845,8 +1844,8 @@ public class CLRole : SUnit4Lua
         isGotoLeader = false;
         Utl.RotateTowards(transform, dir);
         mState = f.idel;
-        // The slide parameters are pairs of value then key, as in setAction. This sends both
-        // completion callbacks to roleAction.
+        // The slide parameters are pairs of key then value, as in setAction. This sends both
+        // callbacks to roleAction: 70 at the hit point, 100 at the end.
         setAction(SRoleAction.Action.slide, 70, new Callback(onWillCompleteOneActive),100,new Callback(onCompleteOneActive));
         // A dodge moves the unit a distance of 6 in the dodge direction at half its move speed.
         tween.flyout(dir, 6, moveSpeed*0.5f, 0, null, new Callback(onFinishDodge), true);
