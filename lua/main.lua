@@ -36,20 +36,20 @@ local roles = {
         base = { MoveSpeed = 2, AttackRadius = 2, TriggerRadius = 8, AttackSpeed = 1200, DoSkillRate = 5000,
             Skill1 = 201, Skill2 = 0, Skill3 = 0, Skill4 = 0, Projectile = 0, Projectile2 = 0,
             AttackEffect = "[none]", AttackSound = "claw", MoveEffect = "", DeadSound = "monster_dead",
-            ResistCrit = 0, Rigidity = 3, RigidityProb = 50, Stiff = 3,
+            ResistCrit = 0, Rigidity = 5, RigidityProb = 50, Stiff = 3,
             CanNotFlyOut = false, CanNotFall = false, IsHero = false },
-        vals = { Damage = 70, Defense = 20, Hitpoints = 600, Lan = 0, BackHitpoints = 0, BackBlue = 0, Dodge = 0, Crit = 0 },
-        vals2 = { Damage = 70, Defense = 20, Hitpoints = 600, Lan = 0, BackHitpoints = 0, BackBlue = 0, Dodge = 0, Crit = 0 },
+        vals = { Damage = 90, Defense = 20, Hitpoints = 1200, Lan = 0, BackHitpoints = 0, BackBlue = 0, Dodge = 0, Crit = 0 },
+        vals2 = { Damage = 90, Defense = 20, Hitpoints = 1200, Lan = 0, BackHitpoints = 0, BackBlue = 0, Dodge = 0, Crit = 0 },
     },
     -- a ranged monster that shoots bullet 301
     [2002] = {
         base = { MoveSpeed = 2, AttackRadius = 6, TriggerRadius = 10, AttackSpeed = 1500, DoSkillRate = 6000,
             Skill1 = 202, Skill2 = 0, Skill3 = 0, Skill4 = 0, Projectile = 301, Projectile2 = 0,
             AttackEffect = "", AttackSound = "bow", MoveEffect = "", DeadSound = "monster_dead",
-            ResistCrit = 0, Rigidity = 3, RigidityProb = 50, Stiff = 3,
+            ResistCrit = 0, Rigidity = 5, RigidityProb = 50, Stiff = 3,
             CanNotFlyOut = false, CanNotFall = false, IsHero = false },
-        vals = { Damage = 60, Defense = 10, Hitpoints = 400, Lan = 0, BackHitpoints = 0, BackBlue = 0, Dodge = 0, Crit = 0 },
-        vals2 = { Damage = 60, Defense = 10, Hitpoints = 400, Lan = 0, BackHitpoints = 0, BackBlue = 0, Dodge = 0, Crit = 0 },
+        vals = { Damage = 80, Defense = 10, Hitpoints = 900, Lan = 0, BackHitpoints = 0, BackBlue = 0, Dodge = 0, Crit = 0 },
+        vals2 = { Damage = 80, Defense = 10, Hitpoints = 900, Lan = 0, BackHitpoints = 0, BackBlue = 0, Dodge = 0, Crit = 0 },
     },
 }
 
