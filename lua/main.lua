@@ -74,7 +74,7 @@ local skills = {
     [104] = skillRow({ DizzyTime = 1, ScreenShake = true, Range = 40, Sound = "skill4", Effect = "effect_skill4" },
         { DamageRate = 200, DamageRate2 = 150, CostLan = 60 }),
     -- the monsters' skills: a stun bite and a ranged shot
-    [201] = skillRow({ DizzyTime = 1, Sound = "bite" }, { DamageRate = 120, DamageRate2 = 120, CostLan = 0 }),
+    [201] = skillRow({ DizzyTime = 1, Sound = "bite" }, { DamageRate = 150, DamageRate2 = 120, CostLan = 0 }),
     [202] = skillRow({ CanFarAttack = true, MaxFarAttackDis = 10, MinFarAttackDis = 3, Projectile = 301, Sound = "volley" },
         { DamageRate = 130, DamageRate2 = 130, CostLan = 0 }),
 }

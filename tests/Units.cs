@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Toolkit;
+
+/// <summary>The tests' scenes: units built as the example builds them, and what the battle logs.</summary>
+public static class Units
+{
+    /// <summary>A PVE scene with a leader at the origin that does not fight by itself, and a monster beside it.</summary>
+    public static CLRole leaderAndMonster(out CLRole monster, int monsterGid = 2001, float monsterDistance = 1.5f)
+    {
+        CLRole leader = leaderAlone();
+        monster = Scene.unit("monster", new Vector3(monsterDistance, 0, 0));
+        monster.init(monsterGid, 0, 1, false, false);
+        CLBattle.self.defense.Add(monster);
+        return leader;
+    }
+
+    public static CLRole leaderAlone()
+    {
+        Scene.build();
+        SCfg.self.mode = SCfg.GameMode.battlePVE;
+        CLRole leader = Scene.unit("leader", Vector3.zero);
+        SCfg.self.player = leader;
+        leader.init(1, 0, 1, true, true);
+        CLBattle.self.offense.Add(leader);
+        return leader;
+    }
+
+    public static int stat(CLRole role, string key)
+    {
+        return MapEx.getBytes2Int(role.finalData, key);
+    }
+
+    public static int hp(CLRole role)
+    {
+        return stat(role, "mCurrHP");
+    }
+
+    /// <summary>What the action logs.</summary>
+    public static string log(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter writer = new StringWriter();
+        Console.SetOut(writer);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return writer.ToString();
+    }
+
+    /// <summary>Runs Lua code in Main's state and returns its first result.</summary>
+    public static object mainLua(string code)
+    {
+        object[] results = Main.self.lua.DoString(code);
+        return results.Length > 0 ? results[0] : null;
+    }
+}
