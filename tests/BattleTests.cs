@@ -42,10 +42,14 @@ public class BattleTests
         dead.init(1, 0, 1, true, true);
         dead.isDead = true;
         CLBattle.self.offense.Add(dead);
+        CLRole far = Scene.unit("far", new Vector3(13, 0, 0));
+        far.init(1, 0, 1, true, true);
+        CLBattle.self.offense.Add(far);
         SCfg.self.player = leader;
         Time.timeScale = 3;
         FrameLoop.run(1.5f);
         Assert.Null(dead.mAttacker);
+        Assert.Null(far.mAttacker);
         Assert.Same(monster, leader.mAttacker);
         Assert.True(hp(leader) < 2200);
     }

@@ -3,8 +3,9 @@
 // each frame sets Time.deltaTime from the real time passed times Time.timeScale, fires due
 // Invokes and coroutines, calls Update() on enabled MonoBehaviours of active GameObjects and sends
 // OnTriggerEnter/Stay/Exit(Collider) to the GameObject of each active trigger SphereCollider. As
-// in Unity, an exception thrown by any of these is logged and the loop goes on. Real time, because
-// the code paces attacks with the wall clock.
+// in Unity, an exception thrown by any of these is logged and the loop goes on, and a timer that
+// falls due on an inactive object is dropped. Real time, because the code paces attacks with the
+// wall clock.
 using System;
 using System.Collections;
 using System.Collections.Generic;
