@@ -84,8 +84,8 @@ public class ControlTests
         CLRole role = leaderAlone();
         MapEx.setInt2Bytes(role.finalData, "mCurrHP", 1000);
         MapEx.setInt2Bytes(role.finalData, "mCurrLan", 100);
-        Time.timeScale = 40;
-        FrameLoop.run(0.15f);
+        Time.timeScale = 20;
+        FrameLoop.run(0.3f);
         // 5% of BackHitpoints 200 and of BackBlue 100
         Assert.Equal(1010, hp(role));
         Assert.Equal(105, stat(role, "mCurrLan"));
