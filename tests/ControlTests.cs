@@ -120,10 +120,7 @@ public class ControlTests
     [Fact]
     public void Job15_ShadersBodyMaterialShadowFadeDressAndAvatar()
     {
-        Scene.build();
-        SCfg.self.mode = SCfg.GameMode.battlePVE;
-        CLRole role = Scene.unit("leader", Vector3.zero);
-        SCfg.self.player = role;
+        CLRole role = leaderUnit();
         role.speciProcLua = LuaScriptTests.script("speci_dress.lua", @"
             clRoleSpeci = {}
             function clRoleSpeci.dress(name) clRoleSpeci.dressed = name end");

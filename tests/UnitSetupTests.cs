@@ -50,10 +50,7 @@ public class UnitSetupTests
     [Fact]
     public void Job02_LeaderFromServerDataAddsEquipmentPassivesFashionAndBuff()
     {
-        Scene.build();
-        SCfg.self.mode = SCfg.GameMode.battlePVE;
-        CLRole leader = Scene.unit("leader", Vector3.zero);
-        SCfg.self.player = leader;
+        CLRole leader = leaderUnit();
         leader.init(serverData(), true, true);
 
         // damage (120 + 30 + 10 + 10) * 1.1; defence 30 + 10 + 20 + 5; HP (2000 + 300 + 30 + 100) * 1.1;
@@ -68,11 +65,8 @@ public class UnitSetupTests
     [Fact]
     public void Job02_PlainValuesBossScaleTowersAndFollowersWithoutGear()
     {
-        Scene.build();
-        SCfg.self.mode = SCfg.GameMode.battlePVE;
+        CLRole leader = leaderUnit();
         SCfg.self.useBio4Battle = false;
-        CLRole leader = Scene.unit("leader", Vector3.zero);
-        SCfg.self.player = leader;
         Hashtable data = serverData();
         data["isBoss"] = true;
         leader.init(data, true, true);

@@ -16,12 +16,19 @@ public static class Units
         return leader;
     }
 
-    public static CLRole leaderAlone()
+    /// <summary>A new PVE scene with the leader's unit at the origin, not yet initialised.</summary>
+    public static CLRole leaderUnit()
     {
         Scene.build();
         SCfg.self.mode = SCfg.GameMode.battlePVE;
         CLRole leader = Scene.unit("leader", Vector3.zero);
         SCfg.self.player = leader;
+        return leader;
+    }
+
+    public static CLRole leaderAlone()
+    {
+        CLRole leader = leaderUnit();
         leader.init(1, 0, 1, true, true);
         CLBattle.self.offense.Add(leader);
         return leader;
