@@ -202,12 +202,11 @@ public class CLRole : SUnit4Lua
                         lifeBar.setText("", Color.white);
                     }
                 }
+                // DoSkillRate is in milliseconds: 3000 means skills unlock 3 seconds after
+                // spawn. Every unit, the leader too, starts this timer here.
+                Invoke("resetCanPlaySkill", NumEx.bio2Int(MapEx.getBytes((Hashtable)attr["base"], "DoSkillRate")) / 1000f);
                 if (!isLeader)
                 {
-                    // DoSkillRate is in milliseconds: 3000 means skills unlock 3 seconds after
-                    // spawn. Only non-leaders start this timer here, so the leader's
-                    // isCanPlaySkill stays false until something else sets it.
-                    Invoke("resetCanPlaySkill", NumEx.bio2Int(MapEx.getBytes((Hashtable)attr["base"], "DoSkillRate")) / 1000f);
                     Invoke("doSearchTarget", 0.2f);
                     if (isOffense)
                     {
@@ -2443,10 +2442,10 @@ public class CLRole : SUnit4Lua
         }
         for (int i = 1; i <= len; i++)
         {
-            // The index grows by 1, then 2, then 3 and so on, not by a steady 1. Starting at 1,
-            // the leader tries slot 2 (skill3), then 4 (skill1), then 7 (skill4), then 11
-            // (skill4). The value returned is skillid+1, so slot 0 maps to skill 1.
-            skillAutoPlayIndex = skillAutoPlayIndex + i;
+            // The index steps by one, so one call of the leader tries each of the four slots
+            // once, going on from where the last call stopped. The value returned is
+            // skillid+1, so slot 0 maps to skill 1.
+            skillAutoPlayIndex = skillAutoPlayIndex + 1;
             skillid = skillAutoPlayIndex % 4;
             if (skillid == 0)
             {

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using Toolkit;
 using Xunit;
@@ -72,10 +73,10 @@ public class BattleTests
         monster.transform.position = new Vector3(1.5f, 0, 0);
         leader.mTargets.Add(monster);
         leader.resetCanPlaySkill();
-        // a target at hand: skill 3 is too close, the choice goes on to skill 1
+        // a target at hand: skill 3 is too close, the choice goes on to skill 4
         leader.doAttack();
-        Assert.Equal(SRoleAction.Action.skill, leader.roleAction.currAction);
-        Assert.Equal(180, stat(leader, "mCurrLan"));
+        Assert.Equal(SRoleAction.Action.skill4, leader.roleAction.currAction);
+        Assert.Equal(140, stat(leader, "mCurrLan"));
 
         leader.clean();
         leader.init(1, 0, 1, true, true);
@@ -85,6 +86,44 @@ public class BattleTests
         // without mana the leader attacks
         leader.doAttack();
         Assert.Equal(SRoleAction.Action.attack, leader.roleAction.currAction);
+    }
+
+    [Fact]
+    public void Job06_InAutoBattleTheLeaderPlaysASkillByItselfOnceDoSkillRateHasPassed()
+    {
+        CLRole monster;
+        CLRole leader = leaderAndMonster(out monster);
+        CLBattle.self.isAutoBattle = true;
+        // skills unlock at 3 s of engine time, mana comes back at 5 s
+        Time.timeScale = 2;
+        Assert.DoesNotContain("sound skill", Units.log(() => FrameLoop.run(1.2f)));
+        Assert.Equal(200, stat(leader, "mCurrLan"));
+        Assert.Contains("sound skill", Units.log(() => FrameLoop.run(1.1f)));
+        Assert.True(stat(leader, "mCurrLan") < 200);
+    }
+
+    [Fact]
+    public void Job06_OneCallOfTheLeaderTriesEachSkillOnceGoingOnFromTheLastCall()
+    {
+        CLRole monster;
+        CLRole leader = leaderAndMonster(out monster);
+        CLBattle.self.isAutoBattle = true;
+        leader.resetCanPlaySkill();
+        HashSet<int> played = new HashSet<int>();
+        for (int i = 0; i < 4; i++)
+        {
+            played.Add(leader.getCanPlaySkill(null));
+        }
+        Assert.Equal(new HashSet<int> { 1, 2, 3, 4 }, played);
+        // the monster 1.5 away is too close for skill 3: the other three come in turn
+        played.Clear();
+        for (int i = 0; i < 3; i++)
+        {
+            played.Add(leader.getCanPlaySkill(monster));
+        }
+        Assert.Equal(new HashSet<int> { 1, 2, 4 }, played);
+        leader.skill1["canPlay"] = leader.skill2["canPlay"] = leader.skill3["canPlay"] = false;
+        Assert.Equal(4, leader.getCanPlaySkill(null));
     }
 
     [Fact]
