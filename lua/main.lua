@@ -1,10 +1,16 @@
 -- The game's main Lua file, run by Main on Awake: the config that units read through
--- CLDBCfg.getCfgData, and the leader's fight buff (CLDBProp.getMapBuffInFight).
+-- CLDBCfg.getCfgData, the leader's fight buff (CLDBProp.getMapBuffInFight) and the battle's Lua
+-- side (table CLBattle).
 -- Rows are plain Lua tables handed over as Hashtables: numbers in NumEx's byte form, booleans and
 -- strings as they are; sth, the skill's sub stage, is a plain number.
 luanet.load_assembly("BattleUnits")
 local Hashtable = luanet.import_type("System.Collections.Hashtable")
 local NumEx = luanet.import_type("Toolkit.NumEx")
+local MapEx = luanet.import_type("Toolkit.MapEx")
+local Debug = luanet.import_type("UnityEngine.Debug")
+local Vector3 = luanet.import_type("UnityEngine.Vector3")
+local SCfg = luanet.import_type("SCfg")
+local Battle = luanet.import_type("CLBattle")
 
 local function toMap(row)
     local map = Hashtable()
@@ -65,13 +71,13 @@ end
 
 local skills = {
     -- the hero's four skills: a knock-down blow, a bullet, a ranged strike and a stun
-    [101] = skillRow({ FlyoutTargetDis = 2, FlyoutTargetSpeed = 6, FlyoutTargetHigh = 1, MaxHitDamge = 2, Sound = "skill1", Effect = "effect_skill1" },
+    [101] = skillRow({ Name = "Knock-down Blow", FlyoutTargetDis = 2, FlyoutTargetSpeed = 6, FlyoutTargetHigh = 1, MaxHitDamge = 2, Sound = "skill1", Effect = "effect_skill1" },
         { DamageRate = 150, DamageRate2 = 120, CostLan = 20 }),
-    [102] = skillRow({ Projectile = 302, Sound = "skill2", Effect = "effect_skill2" },
+    [102] = skillRow({ Name = "Blast Shot", Projectile = 302, Sound = "skill2", Effect = "effect_skill2" },
         { DamageRate = 130, DamageRate2 = 110, CostLan = 30 }),
-    [103] = skillRow({ CanFarAttack = true, MaxFarAttackDis = 8, MinFarAttackDis = 2, Sound = "skill3", Effect = "effect_skill3" },
+    [103] = skillRow({ Name = "Far Strike", CanFarAttack = true, MaxFarAttackDis = 8, MinFarAttackDis = 2, Sound = "skill3", Effect = "effect_skill3" },
         { DamageRate = 140, DamageRate2 = 120, CostLan = 40 }),
-    [104] = skillRow({ DizzyTime = 1, ScreenShake = true, Range = 40, Sound = "skill4", Effect = "effect_skill4" },
+    [104] = skillRow({ Name = "Stun Quake", DizzyTime = 1, ScreenShake = true, Range = 40, Sound = "skill4", Effect = "effect_skill4" },
         { DamageRate = 200, DamageRate2 = 150, CostLan = 60 }),
     -- the monsters' skills: a stun bite and a ranged shot
     [201] = skillRow({ DizzyTime = 1, Sound = "bite" }, { DamageRate = 150, DamageRate2 = 120, CostLan = 0 }),
@@ -118,4 +124,54 @@ CLDBProp = {}
 -- the leader's fight buff, in percent
 function CLDBProp.getMapBuffInFight()
     return toMap({ hp = 10, att = 10, def = 0 })
+end
+
+-- The battle's Lua side, called by the C# CLBattle. The UI's art is missing: each answer writes to
+-- the log the line that the UI would show.
+CLBattle = {}
+
+local function stat(role, key)
+    return MapEx.getBytes2Int(role.finalData, key)
+end
+
+function CLBattle.onPlaySkill(role, skill)
+    Debug.Log(role.name .. " plays " .. MapEx.getString(skill["base"], "Name"))
+end
+
+-- the skill is not always known by then: the unit's next attack may have cleared it
+function CLBattle.onFinishSkill4Player(role, skill)
+    Debug.Log(role.name .. "'s skill is over")
+end
+
+function CLBattle.onAttackCombo()
+    Debug.Log("combo x" .. MapEx.getBytes2Int(Battle.self.result, "currAttackTimes"))
+end
+
+function CLBattle.onOffenseHurt(role)
+    Debug.Log(role.name .. " HP " .. stat(role, "mCurrHP") .. "/" .. stat(role, "mHP"))
+end
+
+function CLBattle.onLanChg(role)
+    Debug.Log(role.name .. " mana " .. stat(role, "mCurrLan") .. "/" .. stat(role, "mLan"))
+end
+
+function CLBattle.reliveConfrim(isLeader)
+    Debug.Log("Your hero has fallen. Relive?")
+end
+
+-- The leader goes on to the nearest living monster; nothing when none is left.
+function CLBattle.gotoTriggerMonster()
+    local leader = SCfg.self.player
+    local nearest, nearestDis
+    local defense = Battle.self.defense
+    for i = 0, defense.Count - 1 do
+        local unit = defense[i]
+        local dis = Vector3.Distance(leader.transform.position, unit.transform.position)
+        if not unit.isDead and (nearest == nil or dis < nearestDis) then
+            nearest, nearestDis = unit, dis
+        end
+    end
+    if nearest ~= nil then
+        leader:moveTo(nearest.transform.position)
+    end
 end

@@ -27,3 +27,8 @@ end
 function clRoleSpeci.doPlaySkill(actionName, skill)
     play(actionName)
 end
+
+-- puts the dress on through the avatar
+function clRoleSpeci.dress(dressName)
+    role:crossdressers("body", dressName)
+end

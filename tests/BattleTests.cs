@@ -7,17 +7,6 @@ using static Units;
 
 public class BattleTests
 {
-    const string battleCalls = @"
-        CLBattle = { calls = {} }
-        setmetatable(CLBattle, { __index = function(t, name)
-            return function(...) table.insert(CLBattle.calls, name) end
-        end })";
-
-    static string calls()
-    {
-        return (string)mainLua("return table.concat(CLBattle.calls, ',')");
-    }
-
     [Fact]
     public void Job06_DoAttackPlaysTheScriptedAttackWhoseHitPointHurtsTheTarget()
     {
@@ -131,7 +120,6 @@ public class BattleTests
     {
         CLRole monster;
         CLRole leader = leaderAndMonster(out monster, 2001, 20);
-        mainLua(battleCalls);
         CLBattle.self.isAutoBattle = true;
         CLRole follower = Scene.unit("follower", new Vector3(-10, 0, 0));
         follower.init(1, 0, 1, true, false);
@@ -154,9 +142,19 @@ public class BattleTests
         Assert.True(monster.isMovingSomeWhere);
         Assert.False(monster.aiPath.targetReached);
 
+    }
+
+    [Fact]
+    public void Job06_InAutoBattleTheLeaderThatFindsNoMonsterGoesOnToTheNearestAndHurtsIt()
+    {
+        CLRole monster;
+        CLRole leader = leaderAndMonster(out monster, 2001, 14);
+        CLBattle.self.isAutoBattle = true;
+        monster.aiPath.canMove = false;
+        Time.timeScale = 4;
         leader.doSearchTarget();
-        FrameLoop.run(0.6f);
-        Assert.Contains("gotoTriggerMonster", calls());
+        FrameLoop.run(1.5f);
+        Assert.True(hp(monster) < 1200);
     }
 
     [Fact]
@@ -181,7 +179,6 @@ public class BattleTests
     {
         CLRole monster;
         CLRole leader = leaderAndMonster(out monster);
-        mainLua(battleCalls);
         CLRole other = Scene.unit("other", new Vector3(-1.5f, 0, 0));
         other.init(2001, 0, 1, false, false);
         CLBattle.self.defense.Add(other);
@@ -191,9 +188,12 @@ public class BattleTests
         monster.onHurt(null, 0, false, false, leader);
         Assert.True(monster.isDead);
         Assert.Equal(SRoleAction.Action.dead, monster.roleAction.currAction);
-        leader.onDead();
         Time.timeScale = 4;
-        FrameLoop.run(0.35f);
+        string log = Units.log(() =>
+        {
+            leader.onDead();
+            FrameLoop.run(0.35f);
+        });
         Assert.False(CLBattle.self.defense.Contains(monster));
         Assert.False(CLBattle.self.offense.Contains(leader));
         Assert.False(other.mTargets.Contains(monster));
@@ -201,7 +201,7 @@ public class BattleTests
         Assert.False(monster.gameObject.activeSelf);
         // pooled units are cleaned to come back alive
         Assert.False(monster.isDead || leader.isLeader);
-        Assert.Contains("reliveConfrim", calls());
+        Assert.Contains("Relive?", log);
         Assert.Same(Main.self.transform, SCfg.self.mLookatTarget.parent);
     }
 
@@ -267,7 +267,6 @@ public class BattleTests
     {
         CLRole monster;
         CLRole leader = leaderAndMonster(out monster);
-        mainLua(battleCalls);
         FrameLoop.run(0.05f);
         string log = Units.log(() => leader.playSkill(1));
         Assert.True(leader.isPlayingSkill);
@@ -280,11 +279,10 @@ public class BattleTests
             leader.onWillCompleteOneActive(leader.roleAction);
         }
         Assert.Equal(2, monster.hurtTimes);
-        FrameLoop.run(SRoleAction.clipLength + 0.1f);
+        log += Units.log(() => FrameLoop.run(SRoleAction.clipLength + 0.1f));
         Assert.Equal(2, monster.hurtTimes);
         Assert.False(leader.isPlayingSkill);
         Assert.Equal(2f, leader.roleTrigger.sphere.radius);
-        Assert.StartsWith("onPlaySkill,", calls());
-        Assert.EndsWith(",onFinishSkill4Player", calls());
+        Assert.Matches("leader plays Knock-down Blow(.|\n)*leader's skill is over", log);
     }
 }

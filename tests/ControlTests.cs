@@ -120,11 +120,7 @@ public class ControlTests
     [Fact]
     public void Job15_ShadersBodyMaterialShadowFadeDressAndAvatar()
     {
-        CLRole role = leaderUnit();
-        role.speciProcLua = LuaScriptTests.script("speci_dress.lua", @"
-            clRoleSpeci = {}
-            function clRoleSpeci.dress(name) clRoleSpeci.dressed = name end");
-        role.init(1, 0, 1, true, true);
+        CLRole role = leaderAlone();
         Material m = role.materials;
         Assert.Equal(Color.white, m.GetColor("_Color"));
         Assert.Equal(0.004f, m.GetFloat("_Outline"));
@@ -165,14 +161,11 @@ public class ControlTests
         Assert.Equal(Color.white, m.GetColor("_Color"));
         Assert.False(role.IsInvoking("doFadeColor"));
 
-        // dress and avatar parts need the avatar on the action's object
+        // the role script dresses the body through the avatar on the action's object
         role.dress("robe");
-        Assert.Null(role.lua.DoString("return clRoleSpeci.dressed")[0]);
         role.roleAction.gameObject.AddComponent<SRoleAvata>();
         role.dress("robe");
-        Assert.Equal("robe", role.lua.DoString("return clRoleSpeci.dressed")[0]);
-        role.crossdressers("head", "helmet");
-        Assert.Equal("helmet", role.avata.cells["head"]);
+        Assert.Equal("robe", role.avata.cells["body"]);
     }
 
     [Fact]

@@ -60,11 +60,4 @@ public static class Units
         }
         return writer.ToString();
     }
-
-    /// <summary>Runs Lua code in Main's state and returns its first result.</summary>
-    public static object mainLua(string code)
-    {
-        object[] results = Main.self.lua.DoString(code);
-        return results.Length > 0 ? results[0] : null;
-    }
 }
