@@ -32,12 +32,19 @@ public class ControlTests
         GameObject rock = new GameObject("rock");
         rock.layer = Scene.obstacleLayer;
         rock.AddComponent<SphereCollider>().radius = 0.5f;
-        rock.transform.position = new Vector3(0, 0, 1.5f);
+        rock.transform.position = new Vector3(-1.5f, 0, 0);
+        FrameLoop.run(0.05f);
+        Assert.False(role.forward.isEnterObstruct);
+        // the unit turns to the stick, and its forward probe with it, into the rock
+        role.moveForward(new Vector3(-1, 0, 0));
         FrameLoop.run(0.05f);
         Assert.True(role.forward.isEnterObstruct);
-        role.moveForward(new Vector3(0, 0, 1));
+        role.moveForward(new Vector3(-1, 0, 0));
         Assert.Equal(CLRole.f.pathFinding, role.mState);
         Assert.False(role.aiPath.targetReached);
+        // path-finding goes to the point 3 ahead in the stick's direction (and the path's offset)
+        FrameLoop.run(0.2f);
+        Assert.True(role.transform.position.x < -0.5f && role.transform.position.z < 0.5f);
 
         int arrivals = 0;
         role.moveTo(new Vector3(-2, 0, 0), new Callback(args => arrivals++));

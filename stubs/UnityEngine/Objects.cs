@@ -262,7 +262,7 @@ namespace UnityEngine
             return children[index];
         }
 
-        /// <summary>The unit facing on the ground plane.</summary>
+        /// <summary>The unit facing on the ground plane; each child's offset turns with it.</summary>
         public Vector3 forward
         {
             get { return facing; }
@@ -271,7 +271,13 @@ namespace UnityEngine
                 Vector3 dir = new Vector3(value.x, 0, value.z);
                 if (dir.magnitude > 0)
                 {
+                    Vector3 old = facing;
                     facing = dir.normalized;
+                    foreach (Transform child in children)
+                    {
+                        Vector3 o = child.position - _position;
+                        child.position = _position + TransformDirection(new Vector3(o.x * old.z - o.z * old.x, o.y, o.z * old.z + o.x * old.x));
+                    }
                 }
             }
         }
