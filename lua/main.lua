@@ -8,9 +8,9 @@ local Hashtable = luanet.import_type("System.Collections.Hashtable")
 local NumEx = luanet.import_type("Toolkit.NumEx")
 local MapEx = luanet.import_type("Toolkit.MapEx")
 local Debug = luanet.import_type("UnityEngine.Debug")
-local Vector3 = luanet.import_type("UnityEngine.Vector3")
 local SCfg = luanet.import_type("SCfg")
 local Battle = luanet.import_type("CLBattle")
+local CLBattleToolkit = luanet.import_type("CLBattleToolkit")
 
 local function toMap(row)
     local map = Hashtable()
@@ -162,15 +162,7 @@ end
 -- The leader goes on to the nearest living monster; nothing when none is left.
 function CLBattle.gotoTriggerMonster()
     local leader = SCfg.self.player
-    local nearest, nearestDis
-    local defense = Battle.self.defense
-    for i = 0, defense.Count - 1 do
-        local unit = defense[i]
-        local dis = Vector3.Distance(leader.transform.position, unit.transform.position)
-        if not unit.isDead and (nearest == nil or dis < nearestDis) then
-            nearest, nearestDis = unit, dis
-        end
-    end
+    local nearest = CLBattleToolkit.getNearestTarget(leader, math.huge)
     if nearest ~= nil then
         leader:moveTo(nearest.transform.position)
     end
