@@ -116,7 +116,7 @@ public class BattleTests
     }
 
     [Fact]
-    public void Job06_FollowersKeepToTheLeaderMonstersRoamAndTheLeaderGoesOn()
+    public void Job06_FollowersKeepToTheLeaderAndMonstersRoam()
     {
         CLRole monster;
         CLRole leader = leaderAndMonster(out monster, 2001, 20);
@@ -141,7 +141,6 @@ public class BattleTests
         Assert.Null(monster.doSearchTarget());
         Assert.True(monster.isMovingSomeWhere);
         Assert.False(monster.aiPath.targetReached);
-
     }
 
     [Fact]
