@@ -801,8 +801,8 @@ public class SUnit4Lua : SUnit
 	}
 
 	/// <summary>
-	/// With a name, only the map entry is removed; the coroutine still wakes up but finds no entry
-	/// and calls nothing. With null or empty, every pending coroutine is stopped.
+	/// With a name, that name's coroutine is stopped and its map entry removed. With null or empty,
+	/// every pending coroutine is stopped.
 	/// </summary>
 	public void cancelInovke4lua(string callbakFunc = null)
 	{
@@ -819,6 +819,10 @@ public class SUnit4Lua : SUnit
 		}
 		else
 		{
+			if (coroutineMap[callbakFunc] != null)
+			{
+				base.StopCoroutine((Coroutine)coroutineMap[callbakFunc]);
+			}
 			coroutineMap.Remove(callbakFunc);
 		}
 	}

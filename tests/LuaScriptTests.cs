@@ -95,12 +95,20 @@ public class LuaScriptTests
         unit.cancelInovke4lua("tick");
         FrameLoop.run(0.2f);
         Assert.Equal("tick", events(unit));
+        // a cancelled call's timer does not fire the same name scheduled again for later
+        unit.invoke4Lua("tick", 0.1f);
+        unit.cancelInovke4lua("tick");
+        unit.invoke4Lua("tick", 0.3f);
+        FrameLoop.run(0.2f);
+        Assert.Equal("tick", events(unit));
+        FrameLoop.run(0.2f);
+        Assert.Equal("tick,tick", events(unit));
         unit.invoke4Lua("tick", 0.05f);
         unit.pause();
         FrameLoop.run(0.2f);
-        Assert.Equal("tick", events(unit));
-        unit.regain();
         Assert.Equal("tick,tick", events(unit));
+        unit.regain();
+        Assert.Equal("tick,tick,tick", events(unit));
         Assert.False(unit.isPause);
     }
 
