@@ -468,8 +468,7 @@ public class CLRole : SUnit4Lua
         }
         int value = NumEx.bio2Int(MapEx.getBytes(finalData, "mDamage")) + NumEx.bio2Int(MapEx.getBytes(fashion, "Att"));
         finalData["mDamage"] = NumEx.int2Bio(value);
-        // mCachDamage follows mDamage here and for passives and buffs, but equipment attack does
-        // not update it.
+        // mCachDamage follows mDamage here, as it does for equipment, passives and buffs.
         finalData["mCachDamage"] = NumEx.int2Bio(value);
 
         int value2 = NumEx.bio2Int(MapEx.getBytes(finalData, "mDefense")) + NumEx.bio2Int(MapEx.getBytes(fashion, "Def"));
@@ -532,6 +531,7 @@ public class CLRole : SUnit4Lua
         Hashtable _attr = (Hashtable)equip["vals"];
 		int value = NumEx.bio2Int(MapEx.getBytes(finalData, "mDamage")) + NumEx.bio2Int(MapEx.getBytes(_attr, "Att"));
         finalData["mDamage"] = NumEx.int2Bio(value);
+        finalData["mCachDamage"] = NumEx.int2Bio(value);
 
         int value2 = NumEx.bio2Int(MapEx.getBytes(finalData, "mDefense")) + NumEx.bio2Int(MapEx.getBytes(_attr, "Def"));
         finalData["mDefense"] = NumEx.int2Bio(value2);
@@ -1389,12 +1389,12 @@ public class CLRole : SUnit4Lua
             hurt *= 1.5f;
         }
 
-        // A negative result becomes 1, so a hit that lands always deals at least 1; a zero result
-        // stays 0, and anything positive is rounded up to a whole number first.
-        hurt = hurt < 0 ? 1 : Mathf.CeilToInt(hurt);
-        // Damage is rolled between 95% of the rounded value and the value itself: 75 gives a roll
-        // in 71..75, because the upper bound of NextInt is passed as 76.
-        int minDamge = (int)(hurt * 0.95f);
+        // A result of 0 or below becomes 1, so a hit that lands always deals at least 1; anything
+        // positive is rounded up to a whole number first.
+        hurt = hurt <= 0 ? 1 : Mathf.CeilToInt(hurt);
+        // Damage is rolled between 95% of the rounded value (at least 1) and the value itself: 75
+        // gives a roll in 71..75, because the upper bound of NextInt is passed as 76.
+        int minDamge = Math.Max(1, (int)(hurt * 0.95f));
         hurt = NumEx.NextInt(minDamge, (int)hurt + 1);
         if (attacker != null)
         {

@@ -88,7 +88,7 @@ public class HurtTests
         Assert.True(rolls.Count > 1);
         // a result below zero becomes 1 before the roll: never a heal
         MapEx.setInt2Bytes(monster.finalData, "mDefense", 1000);
-        Assert.InRange(hit(), 0, 1);
+        Assert.Equal(1, hit());
     }
 
     [Fact]
