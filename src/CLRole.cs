@@ -41,7 +41,7 @@ public class CLRole : SUnit4Lua
     public Hashtable bullet2;
     [HideInInspector]
 	public int moveSpeed;						//移动速度
-	public f mState;
+	public State mState;
 	private object onFinishPlayActionCallback;
     private long nextAttackTime=0;
 	
@@ -142,7 +142,7 @@ public class CLRole : SUnit4Lua
             {
                 isTower = false;
             }
-            mState = f.idel;
+            mState = State.idel;
 			setAction("idel");
             mShadow.setPos();
             mShadow.enabled = true;
@@ -648,9 +648,9 @@ public class CLRole : SUnit4Lua
         roleTrigger.resetCooliderSize(); //把碰撞体恢复成默认大小
         // A unit that is falling, dropped, or dead is not pushed back to idle. Doing so would cut
         // its get-up or death sequence short.
-        if (act != SRoleAction.Action.drop && act != SRoleAction.Action.dead&&!isDead&&mState!=f.fall)
+        if (act != SRoleAction.Action.drop && act != SRoleAction.Action.dead&&!isDead&&mState!=State.fall)
         {
-            mState = f.idel;
+            mState = State.idel;
             setAction(SRoleAction.Action.idel);
         }
 		
@@ -740,7 +740,7 @@ public class CLRole : SUnit4Lua
     {
         if (!isDead)
         {
-            mState = f.idel;
+            mState = State.idel;
             setAction(SRoleAction.Action.up);
         }
     }
@@ -820,7 +820,7 @@ public class CLRole : SUnit4Lua
         base._onCompletePath(p);
         if (!isPlayingSkill)
         {
-            mState = f.pathFinding;
+            mState = State.pathFinding;
             releaseAttackEffect();
         }
     }
@@ -926,12 +926,12 @@ public class CLRole : SUnit4Lua
 
         // Only units that are idle or pathing drop back to idle here. This keeps a forced arrival
         // from overwriting the state set after a skill.
-        if (mState == f.pathFinding || mState == f.idel)//防止强制更新的情况覆盖打完技能设置的idel动作
+        if (mState == State.pathFinding || mState == State.idel)//防止强制更新的情况覆盖打完技能设置的idel动作
         {
             
             if (!isPlayingSkill)
             {
-                mState = f.idel;
+                mState = State.idel;
                 setAction("idel");
             }
         }
@@ -969,7 +969,7 @@ public class CLRole : SUnit4Lua
 
         // This method is called from many timers and callbacks, so every guard bails out early to
         // make repeated calls harmless.
-        if (mState == f.attack || isDead)
+        if (mState == State.attack || isDead)
         {
             return null;
         }
@@ -989,14 +989,14 @@ public class CLRole : SUnit4Lua
             return null;
         }
         //调用技能过程不攻击
-        if (isDead || mState==f.pathFinding||isPlayingSkill||mState==f.fall)
+        if (isDead || mState==State.pathFinding||isPlayingSkill||mState==State.fall)
         {
             return null;
         }
 
         // The state is set to pathing before the search. A second call that lands during this
         // search sees it and returns at the guard above.
-        mState = f.pathFinding;
+        mState = State.pathFinding;
 
         if (mTargets.Count > 0&&haveAliveInTargets()!=null)
         {
@@ -1063,7 +1063,7 @@ public class CLRole : SUnit4Lua
         }
         else
         {
-            mState = f.idel;
+            mState = State.idel;
             if (isLeader)
             {
                 if (!CLBattle.self.isTDmode)
@@ -1140,7 +1140,7 @@ public class CLRole : SUnit4Lua
             }
         }
 
-        if (isDead || isPlayingSkill || mState == f.attack || mState==f.fall)
+        if (isDead || isPlayingSkill || mState == State.attack || mState==State.fall)
         {
             return;
         }
@@ -1261,7 +1261,7 @@ public class CLRole : SUnit4Lua
                     }
                     else
                     {
-                        mState = f.attack;
+                        mState = State.attack;
                         currSkill = null;
                         if (lfSpeciDoAttack != null)
                         {
@@ -1334,7 +1334,7 @@ public class CLRole : SUnit4Lua
         {
             // With no target at all, the busy flags are cleared so that the new search is not
             // blocked by its own guards.
-            mState = f.idel;
+            mState = State.idel;
             isGotoLeader = false;
             isPlayingSkill = false;
             doSearchTarget();
@@ -1709,7 +1709,7 @@ public class CLRole : SUnit4Lua
         roleAction.regain();
         aiPath.regain();
         tween.enabled=true;
-        if (doSearch&&mState!=f.attack)
+        if (doSearch&&mState!=State.attack)
         {
             doSearchTarget();
         }
@@ -1727,7 +1727,7 @@ public class CLRole : SUnit4Lua
         }
 
         // A unit paused in the middle of a fall gets up at once when play resumes.
-        if(mState==f.fall){
+        if(mState==State.fall){
             doGetUp();
         }
     }
@@ -1752,11 +1752,11 @@ public class CLRole : SUnit4Lua
 
     public override void _playSkill(int skillid)
     {
-        if (mState == f.fall||isDead)
+        if (mState == State.fall||isDead)
         {
             return;
         }
-        mState = f.idel;
+        mState = State.idel;
         if (skillid == 1)
         {
             doPlaySkill("skill", skill1);
@@ -1780,7 +1780,7 @@ public class CLRole : SUnit4Lua
     /// </summary>
     public override void _playAttack()
     {
-        if (isPlayingSkill || mState == f.fall||isDead)
+        if (isPlayingSkill || mState == State.fall||isDead)
         {
             return;
         }
@@ -1795,7 +1795,7 @@ public class CLRole : SUnit4Lua
         aiPath.stopPathFinding();
         isGotoLeader = false;
         currSkill = null;
-        mState = f.attack;
+        mState = State.attack;
         SUnit target = null;
         if (isLeader)
         {
@@ -1834,7 +1834,7 @@ public class CLRole : SUnit4Lua
 
     public override void _dodge(Vector3 dir)
     {
-        if (isPlayingSkill || mState == f.attack || mState == f.fall)
+        if (isPlayingSkill || mState == State.attack || mState == State.fall)
         {
             return;
         }
@@ -1842,7 +1842,7 @@ public class CLRole : SUnit4Lua
         aiPath.stopPathFinding();
         isGotoLeader = false;
         Utl.RotateTowards(transform, dir);
-        mState = f.idel;
+        mState = State.idel;
         // The slide parameters are pairs of key then value, as in setAction. This sends both
         // callbacks to roleAction: 70 at the hit point, 100 at the end.
         setAction(SRoleAction.Action.slide, 70, new Callback(onWillCompleteOneActive),100,new Callback(onCompleteOneActive));
@@ -1896,11 +1896,11 @@ public class CLRole : SUnit4Lua
     {
         // A unit that was knocked down while it flew waits for the get-up from drop, not for a new
         // search.
-        if (mState == f.fall)
+        if (mState == State.fall)
         {
             return;
         }
-        mState = f.idel;
+        mState = State.idel;
         Invoke("doSearchTarget", 0.3f);
     }
 
@@ -2055,11 +2055,11 @@ public class CLRole : SUnit4Lua
         
         // While the unit is busy, joystick input only stops forward motion. An attacking unit
         // still turns to face the stick.
-        if (isPlayingSkill || mState == f.attack || mState == f.fall||isDead||CLBattle.self.isEndBattle)
+        if (isPlayingSkill || mState == State.attack || mState == State.fall||isDead||CLBattle.self.isEndBattle)
         {
             tween.stopMoveForward();
             isUseAstarMove = false;
-            if (mState == f.attack)
+            if (mState == State.attack)
             {
                 Utl.RotateTowards(transform, dir);
             }
@@ -2175,7 +2175,7 @@ public class CLRole : SUnit4Lua
         {
             if (!isGotoLeader)
             {
-                mState = f.idel;
+                mState = State.idel;
                 isGotoLeader = true;
                 aiPath.speed = moveSpeed * 2f;
                 aiPath.endReachedDistance = NumEx.NextInt(1, 4);
@@ -2525,7 +2525,7 @@ public class CLRole : SUnit4Lua
     /// </summary>
     public void onHitFlyOut(Hashtable skillAttr, bool needFall, bool needFallBack, SUnit4Lua attacker)
     {
-        if (mState == f.fall)
+        if (mState == State.fall)
         {
             return;
         }
@@ -2571,7 +2571,7 @@ public class CLRole : SUnit4Lua
             // Attacking-side units otherwise skip the hit-stagger branch below.
             if (!r&&!MapEx.getBool(attrBase, "CanNotFall"))
             {                
-                mState = f.fall;
+                mState = State.fall;
                 aiPath.stopPathFinding();
                 tween.stop();
                 releaseAttackEffect();
@@ -2583,9 +2583,9 @@ public class CLRole : SUnit4Lua
         }
         else
         {
-            if (!isOffense && mState != f.fall && !r)
+            if (!isOffense && mState != State.fall && !r)
             {
-                mState = f.idel;
+                mState = State.idel;
                 tween.stop();
                 aiPath.stopPathFinding();
                 releaseAttackEffect();
@@ -2670,7 +2670,7 @@ public class CLRole : SUnit4Lua
             aiPath.stopPathFinding();
             isGotoLeader = false;
             tween.stop();
-            mState = f.fall;
+            mState = State.fall;
             setAction("dizzy");
             releaseAttackEffect();
             // The stun effect takes over attackEffectObj, so releaseDizzy can remove it through
@@ -2685,7 +2685,7 @@ public class CLRole : SUnit4Lua
         releaseAttackEffect();
         isGotoLeader = false;
         isPlayingSkill = false;
-        mState = f.idel;
+        mState = State.idel;
         setAction("idel");
         doSearchTarget();
     }
@@ -2892,7 +2892,7 @@ public class CLRole : SUnit4Lua
     }
     public void doPlaySkill(string actionName, Hashtable skill)
     {
-        if (mState == f.fall)
+        if (mState == State.fall)
         {
             return;
         }
@@ -3043,7 +3043,7 @@ public class CLRole : SUnit4Lua
         aiPath.stopPathFinding();
         isGotoLeader = false;
         setAction("idel");
-        mState = f.idel;
+        mState = State.idel;
     }
 
     public override void dress(string dressName)
@@ -3075,14 +3075,14 @@ public class CLRole : SUnit4Lua
     public override void _moveTo(Vector3 pos)
     {
         // Click-to-move cannot interrupt skills, attacks or falls.
-        if (isPlayingSkill || mState == f.attack||mState==f.fall)
+        if (isPlayingSkill || mState == State.attack||mState==State.fall)
         {
             return;
         }
         base._moveTo(pos);
     }
 
-    public enum f
+    public enum State
     {
         idel,
         pathFinding,

@@ -133,11 +133,11 @@ public class BattleTests
         monster.transform.position = new Vector3(12, 0, 0);
         Assert.Null(near.doSearchTarget());
         monster.transform.position = new Vector3(6, 0, 0);
-        near.mState = CLRole.f.idel;
+        near.mState = CLRole.State.idel;
         Assert.Same(monster, near.doSearchTarget());
 
         monster.transform.position = new Vector3(40, 0, 0);
-        monster.mState = CLRole.f.idel;
+        monster.mState = CLRole.State.idel;
         Assert.Null(monster.doSearchTarget());
         Assert.True(monster.isMovingSomeWhere);
         Assert.False(monster.aiPath.targetReached);

@@ -40,7 +40,7 @@ public class ControlTests
         FrameLoop.run(0.05f);
         Assert.True(role.forward.isEnterObstruct);
         role.moveForward(new Vector3(-1, 0, 0));
-        Assert.Equal(CLRole.f.pathFinding, role.mState);
+        Assert.Equal(CLRole.State.pathFinding, role.mState);
         Assert.False(role.aiPath.targetReached);
         // path-finding goes to the point 3 ahead in the stick's direction (and the path's offset)
         FrameLoop.run(0.2f);
@@ -59,10 +59,10 @@ public class ControlTests
         CLRole role = leaderAlone();
         role.playAttack();
         Assert.Equal(SRoleAction.Action.attack, role.roleAction.currAction);
-        Assert.Equal(CLRole.f.attack, role.mState);
+        Assert.Equal(CLRole.State.attack, role.mState);
         role.setAutoFight();
         Assert.Equal(SRoleAction.Action.idel, role.roleAction.currAction);
-        Assert.Equal(CLRole.f.idel, role.mState);
+        Assert.Equal(CLRole.State.idel, role.mState);
 
         ArrayList ended = new ArrayList();
         string log = Units.log(() => role.playAction(10, new Callback(args => ended.Add(((SRoleAction)args[0]).currAction))));

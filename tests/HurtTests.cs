@@ -135,7 +135,7 @@ public class HurtTests
 
         monster.onHurt(null, 0, true, false, leader);
         Assert.Equal(SRoleAction.Action.drop, monster.roleAction.currAction);
-        Assert.Equal(CLRole.f.fall, monster.mState);
+        Assert.Equal(CLRole.State.fall, monster.mState);
         FrameLoop.run(SRoleAction.clipLength + 0.1f);
         Assert.True(monster.IsInvoking("doGetUp"));
 
