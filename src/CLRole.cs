@@ -1011,9 +1011,9 @@ public class CLRole : SUnit4Lua
 			int triggerRadius=NumEx.bio2Int(MapEx.getBytes(attrBase, "TriggerRadius"));
             if (!isLeader)
             {
-				// Followers only look for targets within 7 of the leader, which matches
-				// MaxDisOfLeader, so they do not chase away from the group.
-				target=CLBattleToolkit.getNearestTarget4Follower(this, triggerRadius, 7);
+				// Followers only look for targets within MaxDisOfLeader of the leader, so they do
+				// not chase away from the group.
+				target=CLBattleToolkit.getNearestTarget4Follower(this, triggerRadius, MaxDisOfLeader);
             }
             else
             {
@@ -1916,7 +1916,7 @@ public class CLRole : SUnit4Lua
         string attackEffect = string.Empty;
 
         //action通讯定义的Action Type就简单点分把特效和动作一起播了
-        if (action == 7)
+        if (action == (int)SRoleAction.Action.attack)
         {
             //攻击效果
             attackEffect = MapEx.getString(attrBase, "AttackEffect");
@@ -1937,7 +1937,7 @@ public class CLRole : SUnit4Lua
                 SoundEx.playSound(MapEx.getString(attrBase, "AttackSound"), 1f, 1);
             }
         }
-        else if (action == 8)
+        else if (action == (int)SRoleAction.Action.attack2)
         {
             attackEffect = MapEx.getString(attrBase, "AttackEffect");
             if (!attackEffect.StartsWith("["))
@@ -1953,7 +1953,7 @@ public class CLRole : SUnit4Lua
                 SoundEx.playSound(MapEx.getString(attrBase, "AttackSound"), 1f, 1);
             }
         }
-        else if (action == 9 && skill1 != null)
+        else if (action == (int)SRoleAction.Action.skill && skill1 != null)
         {
             //播放技能1特效
             attackEffect = MapEx.getString((Hashtable)skill1["base"], "Effect");
@@ -1973,7 +1973,7 @@ public class CLRole : SUnit4Lua
                 SoundEx.playSound(MapEx.getString((Hashtable)skill1["base"], "Sound"), 1f, 1);
             }
         }
-        else if (action == 10 && skill2 != null)
+        else if (action == (int)SRoleAction.Action.skill2 && skill2 != null)
         {
             //播放技能2特效
             attackEffect = MapEx.getString((Hashtable)skill2["base"], "Effect");
@@ -1993,7 +1993,7 @@ public class CLRole : SUnit4Lua
                 SoundEx.playSound(MapEx.getString((Hashtable)skill2["base"], "Sound"), 1f, 1);
             }
         }
-        else if (action == 11 && skill3 != null)
+        else if (action == (int)SRoleAction.Action.skill3 && skill3 != null)
         {
             //播放技能3特效
             attackEffect = MapEx.getString((Hashtable)skill3["base"], "Effect");
@@ -2014,7 +2014,7 @@ public class CLRole : SUnit4Lua
                 SoundEx.playSound(MapEx.getString((Hashtable)skill3["base"], "Sound"), 1f, 1);
             }
         }
-        else if (action == 12 && skill4 != null)
+        else if (action == (int)SRoleAction.Action.skill4 && skill4 != null)
         {
             //播放技能4特效
             attackEffect = MapEx.getString((Hashtable)skill4["base"], "Effect");
@@ -2169,9 +2169,9 @@ public class CLRole : SUnit4Lua
         
         float dis = Vector3.Distance(transform.position, SCfg.self.player.transform.position);
         bool retB = false;
-        // A follower more than 7 from the leader runs back at double speed and stops a random 1 to
-        // 3 units away, so the followers spread out.
-        if (dis > 7f)
+        // A follower more than MaxDisOfLeader from the leader runs back at double speed and stops a
+        // random 1 to 3 units away, so the followers spread out.
+        if (dis > MaxDisOfLeader)
         {
             if (!isGotoLeader)
             {
