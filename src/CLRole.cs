@@ -466,17 +466,17 @@ public class CLRole : SUnit4Lua
         {
             return;
         }
-        int value = NumEx.bio2Int(MapEx.getBytes(finalData, "mDamage")) + NumEx.bio2Int(MapEx.getBytes(fashion, "Att"));
-        finalData["mDamage"] = NumEx.int2Bio(value);
+        int damage = NumEx.bio2Int(MapEx.getBytes(finalData, "mDamage")) + NumEx.bio2Int(MapEx.getBytes(fashion, "Att"));
+        finalData["mDamage"] = NumEx.int2Bio(damage);
         // mCachDamage follows mDamage here, as it does for equipment, passives and buffs.
-        finalData["mCachDamage"] = NumEx.int2Bio(value);
+        finalData["mCachDamage"] = NumEx.int2Bio(damage);
 
-        int value2 = NumEx.bio2Int(MapEx.getBytes(finalData, "mDefense")) + NumEx.bio2Int(MapEx.getBytes(fashion, "Def"));
-        finalData["mDefense"] = NumEx.int2Bio(value2);
+        int defense = NumEx.bio2Int(MapEx.getBytes(finalData, "mDefense")) + NumEx.bio2Int(MapEx.getBytes(fashion, "Def"));
+        finalData["mDefense"] = NumEx.int2Bio(defense);
 
 
-        int value5 = NumEx.bio2Int(MapEx.getBytes(finalData, "mHP")) + NumEx.bio2Int(MapEx.getBytes(fashion, "Hp"));
-        finalData["mHP"] = NumEx.int2Bio(value5);
+        int hp = NumEx.bio2Int(MapEx.getBytes(finalData, "mHP")) + NumEx.bio2Int(MapEx.getBytes(fashion, "Hp"));
+        finalData["mHP"] = NumEx.int2Bio(hp);
         finalData["mCurrHP"] = finalData["mHP"];
     }
 
@@ -493,31 +493,31 @@ public class CLRole : SUnit4Lua
         switch (type)
         {
             case 1:
-                int value = NumEx.bio2Int(MapEx.getBytes(finalData, "mDamage")) + NumEx.bio2Int(MapEx.getBytes(skill, "Value"));
-                finalData["mDamage"] = NumEx.int2Bio(value);
-                finalData["mCachDamage"] = NumEx.int2Bio(value);
+                int damage = NumEx.bio2Int(MapEx.getBytes(finalData, "mDamage")) + NumEx.bio2Int(MapEx.getBytes(skill, "Value"));
+                finalData["mDamage"] = NumEx.int2Bio(damage);
+                finalData["mCachDamage"] = NumEx.int2Bio(damage);
                 break;
             case 2:
-                int value2 = NumEx.bio2Int(MapEx.getBytes(finalData, "mDefense")) + NumEx.bio2Int(MapEx.getBytes(skill, "Value"));
-                finalData["mDefense"] = NumEx.int2Bio(value2);
+                int defense = NumEx.bio2Int(MapEx.getBytes(finalData, "mDefense")) + NumEx.bio2Int(MapEx.getBytes(skill, "Value"));
+                finalData["mDefense"] = NumEx.int2Bio(defense);
                 break;
             case 3:
-                int value5 = NumEx.bio2Int(MapEx.getBytes(finalData, "mHP")) + NumEx.bio2Int(MapEx.getBytes(skill, "Value"));
-                finalData["mHP"] = NumEx.int2Bio(value5);
+                int hp = NumEx.bio2Int(MapEx.getBytes(finalData, "mHP")) + NumEx.bio2Int(MapEx.getBytes(skill, "Value"));
+                finalData["mHP"] = NumEx.int2Bio(hp);
                 finalData["mCurrHP"] = finalData["mHP"];
                 break;
             case 4:
-                int value3 = NumEx.bio2Int(MapEx.getBytes(finalData, "mLan")) + NumEx.bio2Int(MapEx.getBytes(skill, "Value"));
-                finalData["mLan"] = NumEx.int2Bio(value3);
+                int lan = NumEx.bio2Int(MapEx.getBytes(finalData, "mLan")) + NumEx.bio2Int(MapEx.getBytes(skill, "Value"));
+                finalData["mLan"] = NumEx.int2Bio(lan);
                 finalData["mCurrLan"] = finalData["mLan"];
                 break;
             case 5:
-                int value4 = NumEx.bio2Int(MapEx.getBytes(finalData, "mDodge")) + NumEx.bio2Int(MapEx.getBytes(skill, "Value"));
-                finalData["mDodge"] = NumEx.int2Bio(value4);
+                int dodge = NumEx.bio2Int(MapEx.getBytes(finalData, "mDodge")) + NumEx.bio2Int(MapEx.getBytes(skill, "Value"));
+                finalData["mDodge"] = NumEx.int2Bio(dodge);
                 break;
             case 6:
-                int value6 = NumEx.bio2Int(MapEx.getBytes(finalData, "mCrit")) + NumEx.bio2Int(MapEx.getBytes(skill, "Value"));
-                finalData["mCrit"] = NumEx.int2Bio(value6);
+                int crit = NumEx.bio2Int(MapEx.getBytes(finalData, "mCrit")) + NumEx.bio2Int(MapEx.getBytes(skill, "Value"));
+                finalData["mCrit"] = NumEx.int2Bio(crit);
                 break;
         }
     }
@@ -528,40 +528,40 @@ public class CLRole : SUnit4Lua
         {
             return;
         }
-        Hashtable _attr = (Hashtable)equip["vals"];
-		int value = NumEx.bio2Int(MapEx.getBytes(finalData, "mDamage")) + NumEx.bio2Int(MapEx.getBytes(_attr, "Att"));
-        finalData["mDamage"] = NumEx.int2Bio(value);
-        finalData["mCachDamage"] = NumEx.int2Bio(value);
+        Hashtable equipVals = (Hashtable)equip["vals"];
+		int damage = NumEx.bio2Int(MapEx.getBytes(finalData, "mDamage")) + NumEx.bio2Int(MapEx.getBytes(equipVals, "Att"));
+        finalData["mDamage"] = NumEx.int2Bio(damage);
+        finalData["mCachDamage"] = NumEx.int2Bio(damage);
 
-        int value2 = NumEx.bio2Int(MapEx.getBytes(finalData, "mDefense")) + NumEx.bio2Int(MapEx.getBytes(_attr, "Def"));
-        finalData["mDefense"] = NumEx.int2Bio(value2);
+        int defense = NumEx.bio2Int(MapEx.getBytes(finalData, "mDefense")) + NumEx.bio2Int(MapEx.getBytes(equipVals, "Def"));
+        finalData["mDefense"] = NumEx.int2Bio(defense);
 
-        int value5 = NumEx.bio2Int(MapEx.getBytes(finalData, "mHP")) + NumEx.bio2Int(MapEx.getBytes(_attr, "Hp"));
-        finalData["mHP"] = NumEx.int2Bio(value5);
+        int hp = NumEx.bio2Int(MapEx.getBytes(finalData, "mHP")) + NumEx.bio2Int(MapEx.getBytes(equipVals, "Hp"));
+        finalData["mHP"] = NumEx.int2Bio(hp);
         finalData["mCurrHP"] = finalData["mHP"];
 
-        int value6 = NumEx.bio2Int(MapEx.getBytes(finalData, "mLan")) + NumEx.bio2Int(MapEx.getBytes(_attr, "Mp"));
-        finalData["mLan"] = NumEx.int2Bio(value6);
+        int lan = NumEx.bio2Int(MapEx.getBytes(finalData, "mLan")) + NumEx.bio2Int(MapEx.getBytes(equipVals, "Mp"));
+        finalData["mLan"] = NumEx.int2Bio(lan);
         finalData["mCurrLan"] = finalData["mLan"];
 
-        int value7 = NumEx.bio2Int(MapEx.getBytes(finalData, "mBackHP")) + NumEx.bio2Int(MapEx.getBytes(_attr, "BHp"));
-        finalData["mBackHP"] = NumEx.int2Bio(value7);
+        int backHP = NumEx.bio2Int(MapEx.getBytes(finalData, "mBackHP")) + NumEx.bio2Int(MapEx.getBytes(equipVals, "BHp"));
+        finalData["mBackHP"] = NumEx.int2Bio(backHP);
 
-        int value8 = NumEx.bio2Int(MapEx.getBytes(finalData, "mBackLan")) + NumEx.bio2Int(MapEx.getBytes(_attr, "BMp"));
-        finalData["mBackLan"] = NumEx.int2Bio(value8);
+        int backLan = NumEx.bio2Int(MapEx.getBytes(finalData, "mBackLan")) + NumEx.bio2Int(MapEx.getBytes(equipVals, "BMp"));
+        finalData["mBackLan"] = NumEx.int2Bio(backLan);
 
 
-        int value9 = NumEx.bio2Int(MapEx.getBytes(finalData, "mDodge")) + NumEx.bio2Int(MapEx.getBytes(_attr, "Avo"));
-        finalData["mDodge"] = NumEx.int2Bio(value9);
+        int dodge = NumEx.bio2Int(MapEx.getBytes(finalData, "mDodge")) + NumEx.bio2Int(MapEx.getBytes(equipVals, "Avo"));
+        finalData["mDodge"] = NumEx.int2Bio(dodge);
 
-        int value10 = NumEx.bio2Int(MapEx.getBytes(finalData, "mCrit")) + NumEx.bio2Int(MapEx.getBytes(_attr, "Cri"));
-        finalData["mCrit"] = NumEx.int2Bio(value10);
+        int crit = NumEx.bio2Int(MapEx.getBytes(finalData, "mCrit")) + NumEx.bio2Int(MapEx.getBytes(equipVals, "Cri"));
+        finalData["mCrit"] = NumEx.int2Bio(crit);
 
-        int value11 = NumEx.bio2Int(MapEx.getBytes(finalData, "mSkillAttAdd")) + NumEx.bio2Int(MapEx.getBytes(_attr, "SkillAtt"));
-        finalData["mSkillAttAdd"] = NumEx.int2Bio(value11);
+        int skillAttAdd = NumEx.bio2Int(MapEx.getBytes(finalData, "mSkillAttAdd")) + NumEx.bio2Int(MapEx.getBytes(equipVals, "SkillAtt"));
+        finalData["mSkillAttAdd"] = NumEx.int2Bio(skillAttAdd);
 
-        int value12 = NumEx.bio2Int(MapEx.getBytes(finalData, "mDefReduce")) + NumEx.bio2Int(MapEx.getBytes(_attr, "DefReduce"));
-        finalData["mDefReduce"] = NumEx.int2Bio(value12);
+        int defReduce = NumEx.bio2Int(MapEx.getBytes(finalData, "mDefReduce")) + NumEx.bio2Int(MapEx.getBytes(equipVals, "DefReduce"));
+        finalData["mDefReduce"] = NumEx.int2Bio(defReduce);
     }
 
     public void setAction(SRoleAction.Action act, params object[] paras)
@@ -1103,7 +1103,7 @@ public class CLRole : SUnit4Lua
     }
 
     //查找的范围        
-    public bool needReSearchTarget(int AttackRadius)
+    public bool needReSearchTarget(int attackRadius)
     {
         int len = mTargets.Count;
         SUnit unit = null;
@@ -1116,9 +1116,9 @@ public class CLRole : SUnit4Lua
                 continue;
             }
             dis = Vector3.Distance(transform.position, unit.transform.position);
-            // Any living target more than 3 units beyond AttackRadius starts a fresh search. One
+            // Any living target more than 3 units beyond attackRadius starts a fresh search. One
             // straggler is enough to clear the whole list.
-            if (dis > AttackRadius+3)
+            if (dis > attackRadius+3)
             {
                 //超出攻击范围3米会重新查找一次
                 return true;
@@ -1368,11 +1368,11 @@ public class CLRole : SUnit4Lua
         mAttacker = attacker;
 
         float hurt = 0F;
-        int attackerDamge = MapEx.getBytes2Int(((SUnit4Lua)attacker).finalData, "mDamage");
+        int attackerDamage = MapEx.getBytes2Int(((SUnit4Lua)attacker).finalData, "mDamage");
         int defense = MapEx.getBytes2Int(finalData, "mDefense");
         // Precedence makes only the defence reduction scale by 1/1000: attacker damage 120,
         // defence 40 and mDefReduce 5000 give 120 - 40 - 5 = 75, not (120 - 40 - 5000) / 1000.
-        hurt = attackerDamge - defense - MapEx.getBytes2Int(finalData, "mDefReduce") / 1000F;
+        hurt = attackerDamage - defense - MapEx.getBytes2Int(finalData, "mDefReduce") / 1000F;
         if (skillAttr != null)
         {
             hurt = calculateSkillHurt(hurt, (SUnit4Lua)attacker, skillAttr, skillSubIndex);
@@ -1394,8 +1394,8 @@ public class CLRole : SUnit4Lua
         hurt = hurt <= 0 ? 1 : Mathf.CeilToInt(hurt);
         // Damage is rolled between 95% of the rounded value (at least 1) and the value itself: 75
         // gives a roll in 71..75, because the upper bound of NextInt is passed as 76.
-        int minDamge = Math.Max(1, (int)(hurt * 0.95f));
-        hurt = NumEx.NextInt(minDamge, (int)hurt + 1);
+        int minDamage = Math.Max(1, (int)(hurt * 0.95f));
+        hurt = NumEx.NextInt(minDamage, (int)hurt + 1);
         if (attacker != null)
         {
             if (attacker.isOffense&&!((SUnit4Lua)attacker).isTower)
@@ -2366,8 +2366,8 @@ public class CLRole : SUnit4Lua
         {
             return null;
         }
-        Hashtable _skillBase = MapEx.getMap(skill,"base");
-        if (!MapEx.getBool(_skillBase, "CanFarAttack"))
+        Hashtable skillBase = MapEx.getMap(skill,"base");
+        if (!MapEx.getBool(skillBase, "CanFarAttack"))
         {
             return null;
         }
@@ -2383,15 +2383,15 @@ public class CLRole : SUnit4Lua
         SUnit target = null;
         if (isLeader)
         {
-            target = CLBattleToolkit.getTarget4Leader(this, NumEx.bio2Int(MapEx.getBytes(_skillBase, "MaxFarAttackDis")));
+            target = CLBattleToolkit.getTarget4Leader(this, NumEx.bio2Int(MapEx.getBytes(skillBase, "MaxFarAttackDis")));
         }
         else
         {
-            target = CLBattleToolkit.getNearestTarget(this, NumEx.bio2Int(MapEx.getBytes(_skillBase, "MaxFarAttackDis")));
+            target = CLBattleToolkit.getNearestTarget(this, NumEx.bio2Int(MapEx.getBytes(skillBase, "MaxFarAttackDis")));
         }
         if (target != null)
         {
-            float minDis = NumEx.bio2Int(MapEx.getBytes(_skillBase, "MinFarAttackDis"));//不想打到自己脚底的话，需要设置最近攻击距离
+            float minDis = NumEx.bio2Int(MapEx.getBytes(skillBase, "MinFarAttackDis"));//不想打到自己脚底的话，需要设置最近攻击距离
             // A skill needs MinFarAttackDis above 0 to count as ranged at all. The target must be
             // farther than that distance, so that the unit does not hit at its own feet.
             if (minDis > 0)
@@ -2537,25 +2537,25 @@ public class CLRole : SUnit4Lua
         {
             return;
         }
-        bool r = true;
+        bool isResist = true;
         // The unit resists staggering when its Rigidity is at least the attacker's Stiff, and then
         // a RigidityProb percentage roll also succeeds. Bosses and hits from towers always resist.
         // The attacker must not be null here, because its data is read first.
         if (NumEx.bio2Int(MapEx.getBytes(attrBase, "Rigidity")) - NumEx.bio2Int(MapEx.getBytes(MapEx.getMap(MapEx.getMap(attacker.data, "attr"), "base"), "Stiff")) >= 0)
         {
-            r = true;
+            isResist = true;
         }
         else
         {
-            r = false;
+            isResist = false;
         }
-        if (r)
+        if (isResist)
         {
-            r = NumEx.NextBool(NumEx.bio2Int(MapEx.getBytes(attrBase, "RigidityProb")) / 100.0f);
+            isResist = NumEx.NextBool(NumEx.bio2Int(MapEx.getBytes(attrBase, "RigidityProb")) / 100.0f);
         }
         if (isBoss || attacker != null && attacker.isTower)
         {
-            r = true;
+            isResist = true;
         }
 
         if (skillAttr != null)
@@ -2569,7 +2569,7 @@ public class CLRole : SUnit4Lua
         {
             // A fall happens only when the unit does not resist and its config allows it.
             // Attacking-side units otherwise skip the hit-stagger branch below.
-            if (!r&&!MapEx.getBool(attrBase, "CanNotFall"))
+            if (!isResist&&!MapEx.getBool(attrBase, "CanNotFall"))
             {                
                 mState = State.fall;
                 aiPath.stopPathFinding();
@@ -2583,7 +2583,7 @@ public class CLRole : SUnit4Lua
         }
         else
         {
-            if (!isOffense && mState != State.fall && !r)
+            if (!isOffense && mState != State.fall && !isResist)
             {
                 mState = State.idel;
                 tween.stop();
@@ -2598,23 +2598,23 @@ public class CLRole : SUnit4Lua
         {
             // Knockback distance is scaled by a random 0.4 to 1.0: a configured 5 becomes 2 to 5.
             // Without config it is 2 times that factor, at speed 2, with no height.
-            float r2 = NumEx.NextInt(4, 11) / 10.0f;
+            float disRate = NumEx.NextInt(4, 11) / 10.0f;
             if (skillAttr != null)
             {
-                int FallBackDis = NumEx.bio2Int(MapEx.getBytes((Hashtable)skillAttr["base"], "FlyoutTargetDis"));
-                if (FallBackDis > 0)
+                int fallBackDis = NumEx.bio2Int(MapEx.getBytes((Hashtable)skillAttr["base"], "FlyoutTargetDis"));
+                if (fallBackDis > 0)
                 {
                     //技能配置抛飞距离
-                    fallBack(attacker, FallBackDis* r2, NumEx.bio2Int(MapEx.getBytes((Hashtable)skillAttr["base"], "FlyoutTargetSpeed")), NumEx.bio2Int(MapEx.getBytes((Hashtable)skillAttr["base"], "FlyoutTargetHigh")));
+                    fallBack(attacker, fallBackDis* disRate, NumEx.bio2Int(MapEx.getBytes((Hashtable)skillAttr["base"], "FlyoutTargetSpeed")), NumEx.bio2Int(MapEx.getBytes((Hashtable)skillAttr["base"], "FlyoutTargetHigh")));
                 }
                 else
                 {
-                    fallBack(attacker, 2 * r2, 2,0);
+                    fallBack(attacker, 2 * disRate, 2,0);
                 }
             }
             else
             {
-                fallBack(attacker, 2 * r2, 2,0);
+                fallBack(attacker, 2 * disRate, 2,0);
             }
         }
     }
@@ -2625,17 +2625,17 @@ public class CLRole : SUnit4Lua
         hitEffectCount = hitEffectCount < 0 ? 0 : hitEffectCount;
     }
 
-    public void setLifeBar(int val, float rate, bool isCricted)
+    public void setLifeBar(int val, float rate, bool isCrit)
     {
         lifeBar.show(rate);
         // With reduced effects, only crit numbers appear. A negative value shows as green healing
         // text.
-        if (!SCfg.self.isFullEffect && !isCricted)
+        if (!SCfg.self.isFullEffect && !isCrit)
         {
             return;
         }
         float scale = 1;
-        if (isCricted)
+        if (isCrit)
         {
             scale = 1.5f;
         }
@@ -2647,7 +2647,7 @@ public class CLRole : SUnit4Lua
             }
             else
             {
-                if (isCricted)
+                if (isCrit)
                 {
                     lifeBar.addHudtxt(-val, Color.yellow, 0, scale);
                 }
@@ -2690,7 +2690,7 @@ public class CLRole : SUnit4Lua
         doSearchTarget();
     }
 
-    public void doTargetsHurt(bool needFall, bool nendHitback, ArrayList targets)
+    public void doTargetsHurt(bool needFall, bool needHitback, ArrayList targets)
     {
         if (mTargets.Count <= 0)
         {
@@ -2703,7 +2703,7 @@ public class CLRole : SUnit4Lua
         SUnit4Lua unit = null;
         if (currSkill != null)
         {
-            int MaxHitDamge = NumEx.bio2Int(MapEx.getBytes((Hashtable)currSkill["base"], "MaxHitDamge"));
+            int maxHitDamage = NumEx.bio2Int(MapEx.getBytes((Hashtable)currSkill["base"], "MaxHitDamge"));
             // During a skill, the knockdown flag from the caller is replaced by the skill's own
             // FlyoutTargetDis setting.
             needFall = NumEx.bio2Int(MapEx.getBytes((Hashtable)currSkill["base"], "FlyoutTargetDis")) > 0 ? true : false;
@@ -2711,13 +2711,13 @@ public class CLRole : SUnit4Lua
             {
                 unit = (SUnit4Lua)objs[i];
                 int instid = unit.gameObject.GetInstanceID();
-                // Each target, keyed by instance id, can take at most MaxHitDamge hits from one
+                // Each target, keyed by instance id, can take at most maxHitDamage hits from one
                 // skill. The counter resets when the action completes.
-                int myHitDamge = MapEx.getInt(skillHitCounter, instid);
-                if (myHitDamge < MaxHitDamge)
+                int hitCount = MapEx.getInt(skillHitCounter, instid);
+                if (hitCount < maxHitDamage)
                 {
-                    skillHitCounter[instid] = myHitDamge + 1;
-                    unit.onHurt(currSkill, MapEx.getInt(currSkill, "sth"), needFall, nendHitback, this);
+                    skillHitCounter[instid] = hitCount + 1;
+                    unit.onHurt(currSkill, MapEx.getInt(currSkill, "sth"), needFall, needHitback, this);
                 }
             }
         }
@@ -2726,7 +2726,7 @@ public class CLRole : SUnit4Lua
             for (int i = 0; i < len; i++)
             {
                 unit = (SUnit4Lua)objs[i];
-                unit.onHurt(null, 0, needFall, nendHitback, this);
+                unit.onHurt(null, 0, needFall, needHitback, this);
             }
         }
         objs = null;
@@ -2810,14 +2810,14 @@ public class CLRole : SUnit4Lua
         }
         Hashtable skill = MapEx.getMap(bullet.data, "skill");
         bool needFall = false;
-        bool nendHitback = false;
+        bool needHitback = false;
         // needFall stays false for bullets. A skill with fly-out distance only turns on knockback.
         if (skill != null && skill.Count>0)
         {
-            int FlyoutTargetDis=NumEx.bio2Int(MapEx.getBytes(MapEx.getMap(skill,"base"), "FlyoutTargetDis"));
-            if (FlyoutTargetDis > 0)
+            int flyoutTargetDis=NumEx.bio2Int(MapEx.getBytes(MapEx.getMap(skill,"base"), "FlyoutTargetDis"));
+            if (flyoutTargetDis > 0)
             {
-                nendHitback = true;
+                needHitback = true;
             }
         }
         //检查是否有范围杀伤，没有找子弹击中的目标
@@ -2829,7 +2829,7 @@ public class CLRole : SUnit4Lua
             int len = targetList.Count;
             for (int i = 0; i < len; i++)
             {
-                ((SUnit4Lua)targetList[i]).onHurt(skill, MapEx.getInt(skill, "sth"), needFall, nendHitback, this);
+                ((SUnit4Lua)targetList[i]).onHurt(skill, MapEx.getInt(skill, "sth"), needFall, needHitback, this);
             }
         }
         else
@@ -2838,11 +2838,11 @@ public class CLRole : SUnit4Lua
             {
                 if (NumEx.bio2Int(MapEx.getBytes(bullet.attr, "HitHandle")) == 1)
                 {
-                    bullet.hitTarget.onHurt(skill, MapEx.getInt(skill, "sth"), needFall, nendHitback, this);
+                    bullet.hitTarget.onHurt(skill, MapEx.getInt(skill, "sth"), needFall, needHitback, this);
                 }
                 else 
                 {
-                    bullet.hitTarget.onHurt(skill, MapEx.getInt(skill, "sth"), needFall, nendHitback, this);
+                    bullet.hitTarget.onHurt(skill, MapEx.getInt(skill, "sth"), needFall, needHitback, this);
                 }
             }
         }

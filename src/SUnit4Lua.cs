@@ -568,12 +568,12 @@ public class SUnit4Lua : SUnit
 		{
 			try
 			{
-				object[] result0 = lfonHurt.Call(new object[] { skillAttr, skillSubIndex, needFall, needFallBack, attacker });
-				if (result0 != null && result0.Length > 0)
+				object[] luaResult = lfonHurt.Call(new object[] { skillAttr, skillSubIndex, needFall, needFallBack, attacker });
+				if (luaResult != null && luaResult.Length > 0)
 				{
 					
 					// The script's first return value overrides the C# result and must be a bool.
-					result = (bool)result0[0];
+					result = (bool)luaResult[0];
 				}
 			}
 			catch (Exception e)
@@ -776,27 +776,27 @@ public class SUnit4Lua : SUnit
 	/// Only one delayed call per name is pending: a second request stops the first and restarts the
 	/// timer.
 	/// </summary>
-	public override void invoke4Lua(string callbakFunc, float sec)
+	public override void invoke4Lua(string callbackFunc, float sec)
 	{
 		
 		try
 		{
 			
 			Coroutine co = null;
-			if (coroutineMap[callbakFunc] != null)
+			if (coroutineMap[callbackFunc] != null)
 			{
-				co = (Coroutine)coroutineMap[callbakFunc];
+				co = (Coroutine)coroutineMap[callbackFunc];
 				base.StopCoroutine(co);
-				coroutineMap[callbakFunc] = null;
+				coroutineMap[callbackFunc] = null;
 			}
-			co = base.StartCoroutine(doInvoke4Lua(callbakFunc, sec));
-			coroutineMap[callbakFunc] = co;
+			co = base.StartCoroutine(doInvoke4Lua(callbackFunc, sec));
+			coroutineMap[callbackFunc] = co;
 			
 			
 		}
 		catch (Exception e)
 		{
-			Debug.LogError(callbakFunc + ":" + e);
+			Debug.LogError(callbackFunc + ":" + e);
 		}
 	}
 
@@ -804,9 +804,9 @@ public class SUnit4Lua : SUnit
 	/// With a name, that name's coroutine is stopped and its map entry removed. With null or empty,
 	/// every pending coroutine is stopped.
 	/// </summary>
-	public void cancelInovke4lua(string callbakFunc = null)
+	public void cancelInovke4lua(string callbackFunc = null)
 	{
-		if (callbakFunc == null || callbakFunc == string.Empty)
+		if (callbackFunc == null || callbackFunc == string.Empty)
 		{
 			Coroutine co = null;
 			foreach (DictionaryEntry de in coroutineMap)
@@ -819,11 +819,11 @@ public class SUnit4Lua : SUnit
 		}
 		else
 		{
-			if (coroutineMap[callbakFunc] != null)
+			if (coroutineMap[callbackFunc] != null)
 			{
-				base.StopCoroutine((Coroutine)coroutineMap[callbakFunc]);
+				base.StopCoroutine((Coroutine)coroutineMap[callbackFunc]);
 			}
-			coroutineMap.Remove(callbakFunc);
+			coroutineMap.Remove(callbackFunc);
 		}
 	}
 
@@ -849,17 +849,17 @@ public class SUnit4Lua : SUnit
 		}
 		return lf;
 	}
-	IEnumerator doInvoke4Lua(string callbakFunc, float sec)
+	IEnumerator doInvoke4Lua(string callbackFunc, float sec)
 	{
 		yield return new WaitForSeconds(sec);
 		try
 		{
 			// The entry is removed before the call, so the callback may schedule itself again
 			// under the same name.
-			if (coroutineMap[callbakFunc] != null)
+			if (coroutineMap[callbackFunc] != null)
 			{
-				coroutineMap.Remove(callbakFunc);
-				LuaFunction f = getLuaFunc(callbakFunc);
+				coroutineMap.Remove(callbackFunc);
+				LuaFunction f = getLuaFunc(callbackFunc);
 				if (f != null)
 				{
 					// While paused the call is queued and later run by regain with no arguments,
@@ -873,7 +873,7 @@ public class SUnit4Lua : SUnit
 		}
 		catch (Exception e)
 		{
-			string msg = "call err:doInvoke4Lua,callbakFunc=[" + callbakFunc + "]";
+			string msg = "call err:doInvoke4Lua,callbakFunc=[" + callbackFunc + "]";
 			NAlertTxt.add(msg, Color.red);
 			Debug.LogError (msg);
 			Debug.LogError (e);
@@ -1107,13 +1107,13 @@ public class SUnit4Lua : SUnit
 	/// If an attack is already scheduled the new delay is ignored, whereas doSearchInvoke replaces
 	/// a pending search.
 	/// </summary>
-	public void doAttackInvoke(float waiteSec)
+	public void doAttackInvoke(float waitSec)
 	{
 		if (this.IsInvoking("doAttack"))
 		{
 			return;
 		}
-		this.Invoke("doAttack", waiteSec);
+		this.Invoke("doAttack", waitSec);
 	}
 
 	public void cancelAttackInvoke()
@@ -1121,10 +1121,10 @@ public class SUnit4Lua : SUnit
 		this.CancelInvoke("doAttack");
 	}
 
-	public void doSearchInvoke(float waiteSec)
+	public void doSearchInvoke(float waitSec)
 	{
 		this.CancelInvoke("doSearchTarget");
-		this.Invoke("doSearchTarget", waiteSec);
+		this.Invoke("doSearchTarget", waitSec);
 	}
 
 	public void playSkill(int id)
@@ -1176,10 +1176,10 @@ public class SUnit4Lua : SUnit
 		if (lfcostLan != null)
 		{
 			
-			object[] result0 = lfcostLan.Call(new object[] { skill });
-			if (result0 != null && result0.Length > 0)
+			object[] luaResult = lfcostLan.Call(new object[] { skill });
+			if (luaResult != null && luaResult.Length > 0)
 			{
-				result = (bool)result0[0];
+				result = (bool)luaResult[0];
 			}
 		}
 		return result;
@@ -1262,9 +1262,9 @@ public class SUnit4Lua : SUnit
 		this.isInvincible = false;
 	}
 
-	int tatalFadeTimes = 10;
+	int totalFadeTimes = 10;
 	/// <summary>
-	/// Toggles between grey and white every 0.2 s. fadeTimes must pass tatalFadeTimes (10), so 11
+	/// Toggles between grey and white every 0.2 s. fadeTimes must pass totalFadeTimes (10), so 11
 	/// toggles take about 2.2 s, and the unit always ends white.
 	/// </summary>
 	public void fadeColor()
@@ -1289,7 +1289,7 @@ public class SUnit4Lua : SUnit
 			isLight = true;
 			setToonShader(Color.white);
 		}
-		if (fadeTimes > tatalFadeTimes)
+		if (fadeTimes > totalFadeTimes)
 		{
 			setToonShader(Color.white);
 		}
