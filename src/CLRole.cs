@@ -404,12 +404,12 @@ public class CLRole : SUnit4Lua
         if (!SCfg.self.useBio4Battle)
         {
             finalData["mDamage"] = NumEx.bio2Int(MapEx.getBytes(finalData, "mDamage"));
-            finalData["mCachDamage"] = (int)finalData["mDamage"];
+            finalData["mCachDamage"] = finalData["mDamage"];
             finalData["mDefense"] = NumEx.bio2Int(MapEx.getBytes(finalData, "mDefense"));
             finalData["mHP"] = NumEx.bio2Int(MapEx.getBytes(finalData, "mHP"));
-            finalData["mCurrHP"] = (int)finalData["mHP"];
+            finalData["mCurrHP"] = finalData["mHP"];
             finalData["mLan"] = NumEx.bio2Int(MapEx.getBytes(finalData, "mLan"));
-            finalData["mCurrLan"] = (int)finalData["mLan"];
+            finalData["mCurrLan"] = finalData["mLan"];
             finalData["mBackHP"] = NumEx.bio2Int(MapEx.getBytes(finalData, "mBackHP"));
             finalData["mBackLan"] = NumEx.bio2Int(MapEx.getBytes(finalData, "mBackLan"));
             finalData["mDodge"] = NumEx.bio2Int(MapEx.getBytes(finalData, "mDodge"));
@@ -596,9 +596,8 @@ public class CLRole : SUnit4Lua
         {
             // With no parameters, key 100 carries the completion callback. That is how every
             // action called without parameters feeds back into onCompleteOneActive.
-            Callback cbonCompleteOneActive = new Callback(onCompleteOneActive);
             Hashtable map = new Hashtable();
-            map[100] = cbonCompleteOneActive;
+            map[100] = new Callback(onCompleteOneActive);
             roleAction.setAction(act, map);
         }
     }
@@ -1200,8 +1199,8 @@ public class CLRole : SUnit4Lua
             if (skillRet != null && skillRet.Length >= 3)
             {
                 skillid = (int)skillRet[0];
-                target = skillRet[1] == null ? null : (SUnit)skillRet[1];
-                currSkill = skillRet[2] == null ? null : (Hashtable)skillRet[2];
+                target = (SUnit)skillRet[1];
+                currSkill = (Hashtable)skillRet[2];
             }
             else
             {
@@ -1367,12 +1366,11 @@ public class CLRole : SUnit4Lua
 
         mAttacker = attacker;
 
-        float hurt = 0F;
         int attackerDamage = MapEx.getBytes2Int(((SUnit4Lua)attacker).finalData, "mDamage");
         int defense = MapEx.getBytes2Int(finalData, "mDefense");
         // Precedence makes only the defence reduction scale by 1/1000: attacker damage 120,
         // defence 40 and mDefReduce 5000 give 120 - 40 - 5 = 75, not (120 - 40 - 5000) / 1000.
-        hurt = attackerDamage - defense - MapEx.getBytes2Int(finalData, "mDefReduce") / 1000F;
+        float hurt = attackerDamage - defense - MapEx.getBytes2Int(finalData, "mDefReduce") / 1000F;
         if (skillAttr != null)
         {
             hurt = calculateSkillHurt(hurt, (SUnit4Lua)attacker, skillAttr, skillSubIndex);
@@ -1497,7 +1495,7 @@ public class CLRole : SUnit4Lua
         // The skill rate is a percentage, and the equipment bonus mSkillAttAdd is stored times
         // 1000: DamageRate 150 with mSkillAttAdd 20000 multiplies damage by (150 + 20) / 100 =
         // 1.7.
-        hurt *= (NumEx.bio2Int(MapEx.getBytes((Hashtable)skillAttr["vals"], rateKey)) + (MapEx.getBytes2Int(attacker.finalData, "mSkillAttAdd") / (float)1000) )/ 100f;
+        hurt *= (NumEx.bio2Int(MapEx.getBytes((Hashtable)skillAttr["vals"], rateKey)) + (MapEx.getBytes2Int(attacker.finalData, "mSkillAttAdd") / 1000f) )/ 100f;
         // The per-skill sub-stage formulas apply only when skillSubIndex is above 0. They match on
         // reference equality, so skillAttr has to be the very table held in the attacker's data
         // under skill1..skill4.
@@ -1507,22 +1505,22 @@ public class CLRole : SUnit4Lua
             Hashtable skill2=MapEx.getMap(attacker.data,"skill2");
             Hashtable skill3=MapEx.getMap(attacker.data,"skill3");
             Hashtable skill4=MapEx.getMap(attacker.data,"skill4");
-            if (skill == (Hashtable)skillAttr)
+            if (skill == skillAttr)
             {
                 // hurt = hurt * 2 + Lev /5 *0.08
-                hurt = hurt * (float)2 + (float)NumEx.bio2Int(MapEx.getBytes((Hashtable)skillAttr["vals"], "Lev")) / 5f * 0.08f;
+                hurt = hurt * 2f + NumEx.bio2Int(MapEx.getBytes((Hashtable)skillAttr["vals"], "Lev")) / 5f * 0.08f;
             }
-            else if (skill2 == (Hashtable)skillAttr)
+            else if (skill2 == skillAttr)
             {
                 //hurt = hurt * 2.1 + Lev /6 *0.12
                 hurt = hurt * 2.1f + NumEx.bio2Int(MapEx.getBytes((Hashtable)skillAttr["vals"], "Lev")) / 6f * 0.12f;
             }
-            else if (skill3 == (Hashtable)skillAttr)
+            else if (skill3 == skillAttr)
             {
                 //hurt = hurt * 2.1 + Lev /6 *0.18
                 hurt = hurt * 2.1f + NumEx.bio2Int(MapEx.getBytes((Hashtable)skillAttr["vals"], "Lev")) / 6f * 0.18f;
             }
-            else if (skill4 == (Hashtable)skillAttr)
+            else if (skill4 == skillAttr)
             {
                 //hurt = hurt * 2.2 + Lev /6 *0.252
                 hurt = hurt * 2.2f + NumEx.bio2Int(MapEx.getBytes((Hashtable)skillAttr["vals"], "Lev")) / 6f * 0.252f;
@@ -1816,8 +1814,7 @@ public class CLRole : SUnit4Lua
         {
             SoundEx.playSound(attackSound, 1f, 2);
         }
-        string attackEffect = string.Empty;
-        attackEffect = MapEx.getString(attrBase, "AttackEffect");
+        string attackEffect = MapEx.getString(attrBase, "AttackEffect");
         if (!attackEffect.StartsWith("["))
         {
             if (attackEffectObj == null || attackEffectObj.effectName != attackEffect)
@@ -1888,8 +1885,7 @@ public class CLRole : SUnit4Lua
         tween.stop();
         aiPath.stopPathFinding();
         isGotoLeader = false;
-        Callback callback = new Callback(onFinishHitFlyOut);
-        tween.flyout(attacker.transform.position, transform.position, dis, speed, height, null, callback, true);
+        tween.flyout(attacker.transform.position, transform.position, dis, speed, height, null, new Callback(onFinishHitFlyOut), true);
     }
 
     public void onFinishHitFlyOut(params object[] args)
@@ -2288,8 +2284,7 @@ public class CLRole : SUnit4Lua
         if (retSkill != null)
         {
             retSkill = skill1;
-            object[] ret = new object[3] { 1, target, retSkill };
-            return ret;
+            return new object[] { 1, target, retSkill };
         }
         else
         {
@@ -2311,8 +2306,7 @@ public class CLRole : SUnit4Lua
                 if (retSkill != null)
                 {
                     retSkill = skill2;
-                    object[] ret = new object[3] { 2, target, retSkill };
-                    return ret;
+                    return new object[] { 2, target, retSkill };
                 }
 
                 obj = doCanSkillFarAttack(skill3);
@@ -2329,8 +2323,7 @@ public class CLRole : SUnit4Lua
                 if (retSkill != null)
                 {
                     retSkill = skill3;
-                    object[] ret = new object[3] { 3, target, retSkill };
-                    return ret;
+                    return new object[] { 3, target, retSkill };
                 }
 
                 obj = doCanSkillFarAttack(skill4);
@@ -2347,8 +2340,7 @@ public class CLRole : SUnit4Lua
                 if (retSkill != null)
                 {
                     retSkill = skill4;
-                    object[] ret = new object[3] { 4, target, retSkill };
-                    return ret;
+                    return new object[] { 4, target, retSkill };
                 }
             }
         }
@@ -2398,8 +2390,7 @@ public class CLRole : SUnit4Lua
             {
                 if (Vector3.Distance(transform.position, target.transform.position) > minDis)
                 {
-                    object[] ret = new object[2] { target, skill };
-                    return ret;
+                    return new object[] { target, skill };
                 }
             }
         }
@@ -2706,7 +2697,7 @@ public class CLRole : SUnit4Lua
             int maxHitDamage = NumEx.bio2Int(MapEx.getBytes((Hashtable)currSkill["base"], "MaxHitDamge"));
             // During a skill, the knockdown flag from the caller is replaced by the skill's own
             // FlyoutTargetDis setting.
-            needFall = NumEx.bio2Int(MapEx.getBytes((Hashtable)currSkill["base"], "FlyoutTargetDis")) > 0 ? true : false;
+            needFall = NumEx.bio2Int(MapEx.getBytes((Hashtable)currSkill["base"], "FlyoutTargetDis")) > 0;
             for (int i = 0; i < len; i++)
             {
                 unit = (SUnit4Lua)objs[i];
@@ -2729,7 +2720,6 @@ public class CLRole : SUnit4Lua
                 unit.onHurt(null, 0, needFall, needHitback, this);
             }
         }
-        objs = null;
     }
 
     public void onWillCompleteOneActive(params object[] paras)
@@ -2741,8 +2731,7 @@ public class CLRole : SUnit4Lua
             // Ranged units fire at m_target instead of hurting everyone in range.
             if (bullet != null)
             {
-                Callback cb = new Callback(onBulletHitTarget);
-                ejector.fire(1, 1, 0, this, m_target, bullet, null, cb);
+                ejector.fire(1, 1, 0, this, m_target, bullet, null, new Callback(onBulletHitTarget));
             }
             else
             {
@@ -2779,7 +2768,7 @@ public class CLRole : SUnit4Lua
                 else
                 {
                     //没有子弹就实施对范围内敌人的效果
-                    bool needFall = NumEx.bio2Int(MapEx.getBytes((Hashtable)currSkill["base"], "FlyoutTargetDis")) > 0 ? true : false;
+                    bool needFall = NumEx.bio2Int(MapEx.getBytes((Hashtable)currSkill["base"], "FlyoutTargetDis")) > 0;
                     doTargetsHurt(needFall, true, mTargets);
                 }
             }
@@ -2862,7 +2851,7 @@ public class CLRole : SUnit4Lua
             Hashtable data = new Hashtable();
             data["skill"] = skill;
             data["skillSubIndex"] = 0;
-            ejector.fire(1, 1, 0, this, m_target, (Hashtable)bulletAttr, data, new Callback(onBulletHitTarget));
+            ejector.fire(1, 1, 0, this, m_target, bulletAttr, data, new Callback(onBulletHitTarget));
         }
     }
 
@@ -2876,13 +2865,11 @@ public class CLRole : SUnit4Lua
             //根据子动作播放发子弹/伤害类型
             if (act == SRoleAction.Action.attack2 && NumEx.bio2Int(MapEx.getBytes((Hashtable)attr["base"], "Projectile2")) > 0 && bullet != null)
             {
-                Callback cb = new Callback(onBulletHitTarget);
-                ejector.fire(1, 1, 0, this, m_target, bullet2, null, cb);
+                ejector.fire(1, 1, 0, this, m_target, bullet2, null, new Callback(onBulletHitTarget));
             }
             else if (act == SRoleAction.Action.attack && NumEx.bio2Int(MapEx.getBytes((Hashtable)attr["base"], "Projectile")) > 0 && bullet != null)
             {
-                Callback cb = new Callback(onBulletHitTarget);
-                ejector.fire(1, 1, 0, this, m_target, bullet, null, cb);
+                ejector.fire(1, 1, 0, this, m_target, bullet, null, new Callback(onBulletHitTarget));
             }
             else
             {

@@ -254,9 +254,9 @@ public class SUnit4Lua : SUnit
 		{
 			setLua();
 		}
-		int gid = Toolkit.NumEx.bio2Int((byte[])data["gid"]);
+		int gid = NumEx.bio2Int((byte[])data["gid"]);
 		int star = 0;
-		int lev = Toolkit.NumEx.bio2Int((byte[])data["lev"]);
+		int lev = NumEx.bio2Int((byte[])data["lev"]);
 
 		base.init(gid, star, lev, isOffense);
 		
@@ -290,7 +290,7 @@ public class SUnit4Lua : SUnit
 		{
 			// The script receives gid, star and lev re-encoded to byte form, matching what
 			// init(Hashtable) reads from data.
-			lfInit.Call(new object[] { this.gameObject, Toolkit.NumEx.int2Bio(gid), Toolkit.NumEx.int2Bio(star), Toolkit.NumEx.int2Bio(lev) });
+			lfInit.Call(new object[] { this.gameObject, NumEx.int2Bio(gid), NumEx.int2Bio(star), NumEx.int2Bio(lev) });
 		}
 	}
 
@@ -808,11 +808,9 @@ public class SUnit4Lua : SUnit
 	{
 		if (callbackFunc == null || callbackFunc == string.Empty)
 		{
-			Coroutine co = null;
 			foreach (DictionaryEntry de in coroutineMap)
 			{
-				co = (Coroutine)de.Value;
-				base.StopCoroutine(co);
+				base.StopCoroutine((Coroutine)de.Value);
 			}
 			base.StopCoroutine("doInvoke4Lua");
 			coroutineMap.Clear();
@@ -1056,10 +1054,9 @@ public class SUnit4Lua : SUnit
 		// Queued delayed calls run before the regain hook and while isPause is still true; isPause
 		// clears only at the end.
 		_regain(doSearch);
-		LuaFunction f =null;
 		while (invokeFuncs.Count > 0)
 		{
-			f = (LuaFunction)(invokeFuncs.Dequeue());
+			LuaFunction f = (LuaFunction)invokeFuncs.Dequeue();
 			if (f != null)
 			{
 				f.Call(new object[]{});
@@ -1171,8 +1168,7 @@ public class SUnit4Lua : SUnit
 
 	public bool costLan(Hashtable skill)
 	{
-		bool result = false;
-		result = _costLan(skill);
+		bool result = _costLan(skill);
 		if (lfcostLan != null)
 		{
 			
