@@ -150,9 +150,9 @@ public class CLRole : SUnit4Lua
             aiPath.endReachedDistance = 0.5f;
             // Each unit gets a random path offset of 0.1 to 0.7 on x and z, so units sent to the
             // same point do not stack exactly on top of each other.
-            float random1 = NumEx.NextInt(1, 8)/10f;
-            float random2 = NumEx.NextInt(1, 8)/10f;
-            aiPath.offsetPos = new Vector3(random1, 0, random2);
+            float offsetX = NumEx.NextInt(1, 8)/10f;
+            float offsetZ = NumEx.NextInt(1, 8)/10f;
+            aiPath.offsetPos = new Vector3(offsetX, 0, offsetZ);
             rigidbody.isKinematic = true;
             if (isOffense)
             {

@@ -135,7 +135,6 @@ public class SUnit4Lua : SUnit
 	private Dictionary<string, LuaFunction> luaFuncMap = new Dictionary<string, LuaFunction>();
 
 	private Queue invokeFuncs = new Queue();
-	private RaycastHit hitInfor;
 	/// <summary>
 	/// Created lazily, so touching this property is enough to load the script.
 	/// </summary>
@@ -782,15 +781,11 @@ public class SUnit4Lua : SUnit
 		try
 		{
 			
-			Coroutine co = null;
 			if (coroutineMap[callbackFunc] != null)
 			{
-				co = (Coroutine)coroutineMap[callbackFunc];
-				base.StopCoroutine(co);
-				coroutineMap[callbackFunc] = null;
+				base.StopCoroutine((Coroutine)coroutineMap[callbackFunc]);
 			}
-			co = base.StartCoroutine(doInvoke4Lua(callbackFunc, sec));
-			coroutineMap[callbackFunc] = co;
+			coroutineMap[callbackFunc] = base.StartCoroutine(doInvoke4Lua(callbackFunc, sec));
 			
 			
 		}
