@@ -6,7 +6,7 @@ using Toolkit;
 /// <summary>
 /// The start: does the engine's part of a battle. It builds the scene and three units, the leader
 /// from server data and two monsters from config, runs the frames for a while and prints how the
-/// battle stands.
+/// battle stands. Once the units are placed, it sets the leader going.
 /// </summary>
 public static class Program
 {
@@ -52,6 +52,7 @@ public static class Program
         archer.init(2002, 0, 3, false, false);
         CLBattle.self.defense.Add(monster);
         CLBattle.self.defense.Add(archer);
+        leader.doSearchTarget();
 
         FrameLoop.run(battleSeconds);
 
